@@ -107,6 +107,11 @@ public class AudioSequenceDriver : MonoBehaviour
         guiBeat = beat;
     }
 
+    void OnGUI()
+    {
+        GUI.Label(new Rect(10, 10, 200, 20), "Beat: " + guiBeat);
+    }
+
     public void Beat(float beat, string predefinedArrayName, float repeatEvery = 0, int repeatFor = -1)
     {
         // The array name is looked up when the beat fires, not when the event is registered.
