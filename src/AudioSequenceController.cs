@@ -75,6 +75,12 @@ public class AudioSequenceController : MonoBehaviour
         events[f].Add(action);
     }
 
+    // The events outlive the scene; the next scene's driver registers its own.
+    private void OnDestroy()
+    {
+        events.Clear();
+    }
+
     public void FadeAudio(float t)
     {
         src.DOFade(0, t);

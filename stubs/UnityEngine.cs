@@ -117,9 +117,10 @@ namespace UnityEngine
         static List<(float due, IEnumerator routine)> routines = new List<(float, IEnumerator)>();
         static List<(KeyCode key, float at)> presses = new List<(KeyCode, float)>();
 
-        // A new, empty scene.
+        // A new, empty scene; the old one's behaviours are destroyed.
         public static void Load()
         {
+            Object.scene.OfType<MonoBehaviour>().ToList().ForEach(b => Call(b, "OnDestroy"));
             Object.scene.Clear();
             routines.Clear();
             presses.Clear();

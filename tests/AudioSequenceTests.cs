@@ -1,9 +1,7 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -12,12 +10,9 @@ public class AudioSequenceTests
 {
     readonly StringWriter output = new StringWriter();
 
-    // One class, so the tests run one after another. The controller's events are static and outlive
-    // a scene, as in Unity: an earlier scene's go first.
+    // One class, so the tests run one after another, each on a new scene.
     AudioSequenceDriver Scene(int debug)
     {
-        var events = typeof(AudioSequenceController).GetField("events", BindingFlags.NonPublic | BindingFlags.Static);
-        ((IDictionary)events.GetValue(null)).Clear();
         Console.SetOut(output);
         return Program.BuildScene(debug);
     }
@@ -116,6 +111,9 @@ public class AudioSequenceTests
     [InlineData(2, 0, 0, 0)]
     public void EachModeHasItsScheduleAndTheTracker(int debug, int introContinued, int restarts, int glitches)
     {
+        Scene(debug);
+        Player.Frame();
+        // The reloaded scene's beats fire once.
         Scene(debug);
         RunToBeat(20);
         Assert.Equal((introContinued, restarts, glitches), (Count("IntroContinued shown"), Count("Ref 1 plays"), Count("Glitch")));
