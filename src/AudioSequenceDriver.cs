@@ -28,7 +28,7 @@ public class AudioSequenceDriver : MonoBehaviour
     /// This must run after array is found in Start, because several registrations read array when
     /// they are made rather than when they fire.
     /// </summary>
-    void SEQUENCERERER()
+    void Sequence()
     {
         sphereThing.SetActive(false);
         shockwave.SetActive(false);
@@ -173,6 +173,6 @@ public class AudioSequenceDriver : MonoBehaviour
 	    predefinedArrays = FindObjectsOfType<PredefinedArray>();
 	    array = FindObjectOfType<Growl.Array>();
 
-		SEQUENCERERER();
+		Sequence();
 	}
 }
