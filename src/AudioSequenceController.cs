@@ -60,19 +60,17 @@ public class AudioSequenceController : MonoBehaviour
 
             for (var i = 0; i < repeatFor; i++)
             {
-                var b = beat + repeatEvery * i;
-
-                AddEvent(b, action);
+                AddEvent(beat + repeatEvery * i, action);
             }
         }
     }
 
-    private static void AddEvent(float f, Action<float> action)
+    private static void AddEvent(float beat, Action<float> action)
     {
-        if (!events.ContainsKey(f))
-            events[f] = new List<Action<float>>();
+        if (!events.ContainsKey(beat))
+            events[beat] = new List<Action<float>>();
 
-        events[f].Add(action);
+        events[beat].Add(action);
     }
 
     // The events outlive the scene; the next scene's driver registers its own.
